@@ -4,8 +4,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using JalsarioNetwork.Common;
-using JalsarioNetwork.Common.DEncrypt;
+using ObteVel.Common;
+using ObteVel.Common.DEncrypt;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -34,7 +34,7 @@ namespace UserHandlerWeb
             string authCode = StringPlus.CreateAuthStr(4, true);//产生4位验证码
             //验证值存SESSION
             SessionState.Set(_rndSessionName, authCode);
-            SessionState.SetCookie(_rndSessionName, MIMEZAEncryptNet.XorEncrypt(authCode));
+            SessionState.SetCookie(_rndSessionName, CWHEncryptNet.XorEncrypt(authCode));
             CreateImage(authCode);
         }
         #endregion

@@ -1,8 +1,8 @@
 using System;
 using System.Web;
-using DimoNetwork.BLL;
-using DimoNetwork.Common;
-using DimoNetwork.Model;
+using ObteVel.BLL;
+using ObteVel.Common;
+using ObteVel.Model;
 
 namespace UserHandlerWeb.App_Class
 {
@@ -37,7 +37,7 @@ namespace UserHandlerWeb.App_Class
 
             if (!string.IsNullOrEmpty(verifyCode))
             {
-                verifyCode = DEncrypt.CWHEncryptNet.XorCrevasse(verifyCode);
+                verifyCode = ObteVel.Common.DEncrypt.CWHEncryptNet.XorCrevasse(verifyCode);
             }
 
             return verifyCode;

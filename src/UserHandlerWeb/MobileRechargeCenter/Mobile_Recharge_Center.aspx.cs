@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 using ObteVel.Common;
 using ObteVel.BLL;
 using ObteVel.Model;
-using ObteVel.Common.Enum;
 using log4net;
 using System.Xml.Linq;
 using UserHandlerWeb.MobileRechargeCenter.Entity;

@@ -2,17 +2,17 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using JalsarioNetwork.Common.DEncrypt;
+using ObteVel.Common.DEncrypt;
 using BeeCloud.Model;
 using BeeCloud;
 using System.Drawing;
 using ThoughtWorks.QRCode.Codec;
 using System.IO;
 using System.Web.UI.HtmlControls;
-using JalsarioNetwork.Common;
-using JalsarioNetwork.Model;
-using JalsarioNetwork.Model.Treasure;
-using JalsarioNetwork.BLL;
+using ObteVel.Common;
+using ObteVel.Model;
+using ObteVel.Model.Treasure;
+using ObteVel.BLL;
 using log4net;
 
 namespace UserHandlerWeb.MobileRechargeCenter
@@ -75,7 +75,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
                     MessageBox.ShowAndRedirect(this, "请输入整数充值金额", backUrl);
                 }
                 //获取配置充值额
-                SystemStatusInfo rechargeMin = new JalsarioNetwork.BLL.Game().GetModelByCache("RechargeMin");
+                SystemStatusInfo rechargeMin = new ObteVel.BLL.Game().GetModelByCache("RechargeMin");
                 int rechargeMinValue = rechargeMin.StatusValue;
                 if (money < rechargeMinValue)
                 {
@@ -167,7 +167,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
                         qRCodeEncoder.QRCodeScale = 4;
                         string dir = Server.MapPath("~/images/");                        
                         Bitmap bm = qRCodeEncoder.Encode(code_url, System.Text.Encoding.Default);
-                        JalsarioNetwork.Common.QRCodeHelper.DeleteDir(dir);
+                        ObteVel.Common.QRCodeHelper.DeleteDir(dir);
                         dir = dir + "/" + DateTime.Now.ToString("yyyyMMdd") + "/"; //存放路径
                         if (!Directory.Exists(dir))
                         {

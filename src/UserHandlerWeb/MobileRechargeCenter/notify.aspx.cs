@@ -1,7 +1,7 @@
 using BeeCloud;
-using DimoNetwork.BLL;
-using DimoNetwork.Common;
-using DimoNetwork.Model;
+using ObteVel.BLL;
+using ObteVel.Common;
+using ObteVel.Model;
 using log4net;
 using LitJson;
 using System;

@@ -3,8 +3,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using JalsarioNetwork.Common;
-using JalsarioNetwork.BLL;
+using ObteVel.Common;
+using ObteVel.BLL;
 
 namespace UserHandlerWeb.ReferencePage
 {

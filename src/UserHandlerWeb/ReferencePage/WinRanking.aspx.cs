@@ -3,9 +3,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using JalsarioNetwork.Common;
+using ObteVel.Common;
 using System.Data;
-using JalsarioNetwork.BLL;
+using ObteVel.BLL;
 using log4net;
 
 namespace UserHandlerWeb.ReferencePage
@@ -51,9 +51,9 @@ namespace UserHandlerWeb.ReferencePage
         #region 页面加载..
         protected void Page_Load(object sender, EventArgs e)
         {
-            string userIP = JalsarioNetwork.Common.GameRequest.GetUserIP();
+            string userIP = ObteVel.Common.GameRequest.GetUserIP();
             UserId = Request.QueryString["UserId"];
-            Token = JalsarioNetwork.Common.UrlOper.GetQueryString("Token");
+            Token = ObteVel.Common.UrlOper.GetQueryString("Token");
             UserIdHidden.Value = UserId;
             TokenHidden.Value = Token;
             //无信任访问下跳转
@@ -84,7 +84,7 @@ namespace UserHandlerWeb.ReferencePage
                 {
                     throw new Exception("无效的UserId");
                 }
-                JalsarioNetwork.Model.TUsers user = bllMem.GetGameUserInfo(_UserId);
+                ObteVel.Model.TUsers user = bllMem.GetGameUserInfo(_UserId);
                 if (user == null)
                 {
                     throw new Exception(string.Format("接收参数UserId={0}的用户不存在", UserId));
