@@ -182,7 +182,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
                         //10秒钟刷新一次
                         Response.Write(" <meta http-equiv=\"refresh\" content=\"10\">");
                         Response.Write(" </head>");
-                        Response.Write(string.Format("<img src=\"{0}\" style=\"height:200px;width:200px;\" />", "~/images/" + DateTime.Now.ToString("yyyyMMdd") + "/" + saveImgName));
+                        Response.Write(string.Format("<img src=\"{0}\" style=\"height:200px;width:200px;\" />", ResolveUrl("~/images/") + DateTime.Now.ToString("yyyyMMdd") + "/" + saveImgName));
                         Response.Write("</html>");                        
                     }
                     break;

@@ -15,8 +15,8 @@ namespace UserHandlerWeb.MobileRechargeCenter
 {
     public class notify : Page
     {
-        private QPOtherBaseBll _qpOtherBaseBll;
-        private OnLinePayOrder _onLinePayOrder;
+        private QPOtherBaseBll _qpOtherBaseBll = new QPOtherBaseBll();
+        private OnLinePayOrder _onLinePayOrder = new OnLinePayOrder();
 
         /// <summary>
         /// BEECLOUD_APP_ID
@@ -61,7 +61,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
             string signature = jd["signature"].ToString();
             long timestamp = long.Parse(jd["timestamp"].ToString());
             string channelType = jd["channel_type"].ToString();
-            jd["transaction_id"].ToString();
+            string orderId = jd["transaction_id"].ToString();
             jd["uat"].ToString();
 
             TimeSpan ts = DateTime.Now - BCUtil.GetDateTime(timestamp);
@@ -112,7 +112,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
                     logger.Info("支付回调信息：resultCode=" + resultCode + ";");
                     try
                     {
-                        _onLinePayOrder.HandleRechargeSuccess(resultCode, GameRequest.GetUserIP());
+                        _onLinePayOrder.HandleRechargeSuccess(orderId, GameRequest.GetUserIP());
 
                         this.Response.Write("SUCCESS");
                     }
