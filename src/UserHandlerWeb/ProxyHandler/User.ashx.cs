@@ -129,7 +129,6 @@ namespace UserHandlerWeb.ProxyHandler
 					result = 0x02;
 				}
 			}
-			result = 0x01;
 
 			switch (result)
 			{
