@@ -25,7 +25,7 @@ namespace UserHandlerWeb
         private static byte[] _randomBytes = new byte[4];
         private static RNGCryptoServiceProvider _rng = new RNGCryptoServiceProvider();
         private static Font[] fonts;
-        private string _rndSessionName = "ValidateImage";
+        private string _rndSessionName = UserHandlerWeb.App_Class.WebAppCommon.UC_VERIFY_CODE_KEY;
         #endregion
 
         #region 页面加载..
