@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Web;
 using System.Web.Caching;
 using ObteVel.DBUtility;
@@ -21,17 +20,12 @@ namespace ObteVel.BLL
             SystemStatusInfo model = HttpRuntime.Cache[key] as SystemStatusInfo;
             if (model == null)
             {
-                DataTable table = DbHelperSQLite.Query(
-                    "SELECT StatusName, StatusValue FROM SystemStatusInfo WHERE StatusName = @p0", statusName).Tables[0];
-                if (table.Rows.Count == 0)
+                object value = DbHelperSQLite.GetSingle("SELECT StatusValue FROM SystemStatusInfo WHERE StatusName = @p0", statusName);
+                if (value == null)
                 {
                     return null;
                 }
-                model = new SystemStatusInfo
-                {
-                    StatusName = statusName,
-                    StatusValue = Convert.ToInt32(table.Rows[0]["StatusValue"])
-                };
+                model = new SystemStatusInfo { StatusValue = Convert.ToInt32(value) };
                 HttpRuntime.Cache.Insert(key, model, null, DateTime.Now.AddMinutes(1), Cache.NoSlidingExpiration);
             }
             return model;

@@ -60,18 +60,8 @@ namespace ObteVel.BLL
         /// </summary>
         public MemberInfo GetModel(string code)
         {
-            DataTable table = DbHelperSQLite.Query("SELECT UserID, Accounts, BelongsAgent FROM Users WHERE Accounts = @p0", code).Tables[0];
-            if (table.Rows.Count == 0)
-            {
-                return null;
-            }
-            DataRow row = table.Rows[0];
-            return new MemberInfo
-            {
-                UserID = Convert.ToInt32(row["UserID"]),
-                Accounts = row["Accounts"].ToString(),
-                belongsAgent = Convert.ToInt32(row["BelongsAgent"])
-            };
+            object belongsAgent = DbHelperSQLite.GetSingle("SELECT BelongsAgent FROM Users WHERE Accounts = @p0", code);
+            return belongsAgent == null ? null : new MemberInfo { belongsAgent = Convert.ToInt32(belongsAgent) };
         }
 
         /// <summary>

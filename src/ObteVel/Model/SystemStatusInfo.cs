@@ -5,8 +5,6 @@ namespace ObteVel.Model
     /// </summary>
     public class SystemStatusInfo
     {
-        public string StatusName { get; set; }
-
         public int StatusValue { get; set; }
     }
 

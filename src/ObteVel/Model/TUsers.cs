@@ -39,10 +39,6 @@ namespace ObteVel.Model
     /// </summary>
     public class MemberInfo
     {
-        public int UserID { get; set; }
-
-        public string Accounts { get; set; }
-
         /// <summary>
         /// 所属代理
         /// </summary>
