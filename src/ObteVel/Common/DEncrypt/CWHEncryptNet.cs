@@ -24,12 +24,7 @@ namespace ObteVel.Common.DEncrypt
         /// </summary>
         public static string XorCrevasse(string source)
         {
-            byte[] bytes = new byte[source.Length / 2];
-            for (int i = 0; i < bytes.Length; i++)
-            {
-                bytes[i] = Convert.ToByte(source.Substring(i * 2, 2), 16);
-            }
-            return Encoding.UTF8.GetString(Xor(bytes));
+            return Encoding.UTF8.GetString(Xor(TextEncrypt.FromHex(source)));
         }
 
         private static byte[] Xor(byte[] bytes)

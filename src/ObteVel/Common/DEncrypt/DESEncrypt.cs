@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -25,11 +24,7 @@ namespace ObteVel.Common.DEncrypt
 
         internal static string Decrypt(string text, string key)
         {
-            byte[] input = new byte[text.Length / 2];
-            for (int i = 0; i < input.Length; i++)
-            {
-                input[i] = Convert.ToByte(text.Substring(i * 2, 2), 16);
-            }
+            byte[] input = TextEncrypt.FromHex(text);
             byte[] keyBytes = Encoding.ASCII.GetBytes(TextEncrypt.MD5EncryptPassword(key).Substring(0, 8));
             using (DES des = DES.Create())
             using (MemoryStream ms = new MemoryStream())

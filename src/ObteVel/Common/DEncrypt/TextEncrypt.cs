@@ -39,6 +39,19 @@ namespace ObteVel.Common.DEncrypt
         }
 
         /// <summary>
+        /// 十六进制文本转字节
+        /// </summary>
+        internal static byte[] FromHex(string hex)
+        {
+            byte[] bytes = new byte[hex.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                bytes[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
+            }
+            return bytes;
+        }
+
+        /// <summary>
         /// Base64 解码（UTF-8）
         /// </summary>
         public static string Base64Decode(string text)
