@@ -1,6 +1,4 @@
 using System;
-using System.Web;
-using System.Web.Caching;
 using ObteVel.DBUtility;
 using ObteVel.Model;
 
@@ -16,19 +14,11 @@ namespace ObteVel.BLL
         /// </summary>
         public SystemStatusInfo GetModelByCache(string statusName)
         {
-            string key = "SystemStatusInfo_" + statusName;
-            SystemStatusInfo model = HttpRuntime.Cache[key] as SystemStatusInfo;
-            if (model == null)
+            return BllCache.Get("SystemStatusInfo_" + statusName, () =>
             {
                 object value = DbHelperSQLite.GetSingle("SELECT StatusValue FROM SystemStatusInfo WHERE StatusName = @p0", statusName);
-                if (value == null)
-                {
-                    return null;
-                }
-                model = new SystemStatusInfo { StatusValue = Convert.ToInt32(value) };
-                HttpRuntime.Cache.Insert(key, model, null, DateTime.Now.AddMinutes(1), Cache.NoSlidingExpiration);
-            }
-            return model;
+                return value == null ? null : new SystemStatusInfo { StatusValue = Convert.ToInt32(value) };
+            });
         }
 
         /// <summary>

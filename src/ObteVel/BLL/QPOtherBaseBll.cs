@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Web;
-using System.Web.Caching;
 using ObteVel.DBUtility;
 
 namespace ObteVel.BLL
@@ -29,14 +27,7 @@ namespace ObteVel.BLL
         /// </summary>
         public string GetSystemSetValueForCache(string name)
         {
-            string key = "SystemSet_" + name;
-            string value = HttpRuntime.Cache[key] as string;
-            if (value == null)
-            {
-                value = GetSystemSetValueByName(name);
-                HttpRuntime.Cache.Insert(key, value, null, DateTime.Now.AddMinutes(1), Cache.NoSlidingExpiration);
-            }
-            return value;
+            return BllCache.Get("SystemSet_" + name, () => GetSystemSetValueByName(name));
         }
 
         /// <summary>
