@@ -10,8 +10,7 @@ user_port=${USER_PORT:-8080}
 front_port=${FRONT_PORT:-8081}
 fastcgi_port=${FASTCGI_PORT:-9000}
 
-dotnet build "$root/src/UserHandlerWeb/UserHandlerWeb.csproj" -nologo -v q
-dotnet build "$root/src/Game/FrontWeb/Game.FrontWeb.csproj" -nologo -v q
+dotnet build "$root/Sites.sln" -nologo -v q
 
 app_data=$root/src/UserHandlerWeb/App_Data
 if [ ! -f "$app_data/ObteVel.db" ]; then
