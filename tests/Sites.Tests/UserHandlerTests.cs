@@ -54,6 +54,7 @@ public class UserHandlerTests(SiteFixture site)
 
         Assert.Equal((0, "充值成功"), (Code(answer), Msg(answer)));
         Assert.Equal(70000L, Sql("SELECT Score FROM PayOrder WHERE UserID = @p0 AND PayAmount = 7 AND Status = 0", player.Id));
+        Assert.Equal(0, Code(Call($"Recharge&uid={player.Id}&amount=8&payType=200")));
     }
 
     [Fact]
@@ -101,8 +102,9 @@ public class UserHandlerTests(SiteFixture site)
         Call($"Recharge&uid={player.Id}&amount=5&remark=r&payType=200");
         var orderId = Sql("SELECT OrderID FROM PayOrder WHERE UserID = @p0", player.Id);
 
-        Assert.Equal(0, Code(Call($"RechargeCancel&uid={player.Id}&bankPwd={orderId}&webPwd=note")));
+        Assert.Equal(0, Code(Call($"RechargeCancel&uid={player.Id}&bankPwd={orderId}&webPwd=web-pw-{orderId}")));
         Assert.Equal(2L, Sql("SELECT Status FROM PayOrder WHERE OrderID = @p0", orderId));
+        Assert.DoesNotContain($"web-pw-{orderId}", File.ReadAllText(Path.Combine(AppDir, "App_Data", "logs", "site.log")));
         Assert.Equal(-1, Code(Call($"CancelRecharge&uid={player.Id}&bankPwd={orderId}&webPwd=note")));
         Assert.Equal(-2, Code(Call($"CancelRecharge&uid={player.Id}&bankPwd=987654&webPwd=note")));
     }

@@ -182,7 +182,7 @@ namespace UserHandlerWeb.ProxyHandler
 			{
 				msg += "充值充值不能为空，并且为数字;";
 			}
-			if (remark.Length > 50)
+			if (remark != null && remark.Length > 50)
 			{
 				code = -5;
 				msg += "参数长度不能超过50;";
@@ -198,7 +198,7 @@ namespace UserHandlerWeb.ProxyHandler
 				{
 					msg += "密码不能为空;";
 				}
-				else
+				else if (PageValidate.IsNumber(uid))
 				{
 					var bllmemeber = new ObteVel.BLL.Members();
 					var userInfo = bllmemeber.GetGameUserInfo(Convert.ToInt32(uid));
@@ -495,7 +495,7 @@ namespace UserHandlerWeb.ProxyHandler
 			{
 				msg += "密码不能为空;";
 			}
-			else
+			else if (PageValidate.IsNumber(uid))
 			{
 				var bllmember = new ObteVel.BLL.Members();
 				var userinfo = bllmember.GetGameUserInfo(Convert.ToInt32(uid));
@@ -717,6 +717,7 @@ namespace UserHandlerWeb.ProxyHandler
 			}
 			catch (Exception ex)
 			{
+				json.Code = -1;
 				json.Msg = ex.Message;
 			}
 			context.Response.Write(JsonMapper.ToJson(json));
@@ -736,14 +737,14 @@ namespace UserHandlerWeb.ProxyHandler
 			var token = context.Request["token"];
 			int code;
 
-			logger.Debug(string.Format("请求参数uid={0},bankPwd={1},webPwd={2}", uid, bankPwd, webPwd));
+			logger.Debug(string.Format("请求参数uid={0},bankPwd={1},webPwd=***", uid, bankPwd));
 
 			if (!PageValidate.IsNumber(uid))
 			{
 				msg += "id不能为空;";
 			}
 
-			if (webPwd.Length > 50)
+			if (webPwd != null && webPwd.Length > 50)
 			{
 				msg += "参数长度不能超过50;";
 			}
