@@ -58,6 +58,15 @@ public class RechargeCenterTests(SiteFixture site)
         Assert.Contains("<span id=\"userName\"></span>", Get(Center + "Mobile_Recharge_Center.aspx?sid=abc"));
     }
 
+    [Fact]
+    public void RechargeCenterGivesVisitorsAtTheSameTimeTheSameTabs()
+    {
+        var pages = Enumerable.Range(0, 30).AsParallel().WithDegreeOfParallelism(15)
+            .Select(_ => Get(Center + "Mobile_Recharge_Center.aspx?sid=1")).ToList();
+
+        Assert.All(pages, page => Assert.Contains("data-tabs=\"1,2,3\"", page));
+    }
+
     private static string FillCard(HttpClient client, string token, string account)
     {
         var page = Send(client, Center + "PayCardFill.aspx?tk=" + token).Content.ReadAsStringAsync().Result;
@@ -210,5 +219,6 @@ public class RechargeCenterTests(SiteFixture site)
         Assert.StartsWith("抱歉！系统错误，请联系客服。WAIT_BUYER_PAY", page);
         Assert.Contains("id=\"resultError\"", page);
         Assert.Equal(0, Score(player.Id));
+        Assert.StartsWith("抱歉！系统错误，请联系客服。1&lt;2", Get(Center + "return_ali_url.aspx?trade_status=1%3C2&subject=" + orderId));
     }
 }

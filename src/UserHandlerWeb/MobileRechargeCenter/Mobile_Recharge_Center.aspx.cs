@@ -38,10 +38,9 @@ namespace UserHandlerWeb.MobileRechargeCenter
         protected static string TabConfigPath = "~/App_Code/rechargeableTabs.xml";
 
         /// <summary>
-        /// Static and rebuilt on every first load, so concurrent requests can see each other's
-        /// partly built list.
+        /// Rebuilt on every first load, one list per request.
         /// </summary>
-        public static string Tabs = "";
+        public string Tabs = "";
 
         protected HtmlHead Head1;
         protected HtmlGenericControl minAmountSpan1;

@@ -73,6 +73,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
                 if (!int.TryParse(_Amount, out money))
                 {
                     MessageBox.ShowAndRedirect(this, "请输入整数充值金额", backUrl);
+                    return;
                 }
                 //获取配置充值额
                 SystemStatusInfo rechargeMin = new ObteVel.BLL.Game().GetModelByCache("RechargeMin");
@@ -80,15 +81,18 @@ namespace UserHandlerWeb.MobileRechargeCenter
                 if (money < rechargeMinValue)
                 {
                     MessageBox.ShowAndRedirect(this, "充值金额不得小于系统设置最小值" + rechargeMinValue, backUrl);
+                    return;
                 }
                 if (string.IsNullOrWhiteSpace(_UserMasterID))
                 {
                     MessageBox.ShowAndRedirect(this, "当前帐号不存在！", backUrl);
+                    return;
                 }
                 TUsers users = new Members().GetGameUserInfo(_UserMasterID);         
                 if (users == null || users.UserID == 0)
                 {
                     MessageBox.ShowAndRedirect(this, "未能查到用户信息！请联系客服！", backUrl);
+                    return;
                 }
                 //生成定单
                 string tradeNo = BCUtil.GetUUID();

@@ -116,8 +116,9 @@ namespace UserHandlerWeb.MobileRechargeCenter
 
                         this.Response.Write("SUCCESS");
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        logger.Error(ex);
                     }
                 }
             }

@@ -43,7 +43,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
 
                     return;
                 }
-                Response.Write("抱歉！系统错误，请联系客服。" + Request.QueryString["trade_status"]);
+                Response.Write("抱歉！系统错误，请联系客服。" + Server.HtmlEncode(Request.QueryString["trade_status"]));
                 resultSuccess.Visible = false;
                 resultError.Visible = true;
                 return;
