@@ -24,7 +24,7 @@ namespace Game.FrontWeb
                 Response.Write(StringLookup.StringLookup.ER0r4tL4sa(4750));
                 return;
             }
-            Response.Write("抱歉！系统错误，请联系客服。" + resultCode);
+            Response.Write("抱歉！系统错误，请联系客服。" + Server.HtmlEncode(resultCode));
 
         }
     }
