@@ -20,9 +20,8 @@ namespace UserHandlerWeb
     public class ValidateImage : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
     {
         #region 变量定义..
-        private static Bitmap _bitmap = new Bitmap(40, 40);
-        private static Matrix _matrix = new Matrix();
-        private static byte[] _randomBytes = new byte[4];
+        private Bitmap _bitmap = new Bitmap(40, 40);
+        private Matrix _matrix = new Matrix();
         private static RNGCryptoServiceProvider _rng = new RNGCryptoServiceProvider();
         private static Font[] fonts;
         private string _rndSessionName = UserHandlerWeb.App_Class.WebAppCommon.UC_VERIFY_CODE_KEY;
@@ -48,7 +47,8 @@ namespace UserHandlerWeb
             Graphics graph = Graphics.FromImage(bmp);
             graph.SmoothingMode = SmoothingMode.HighSpeed;
             graph.Clear(Color.White);
-            graph.DrawRectangle(new Pen(Color.Black, 0), 0, 0, bmp.Width - 1, bmp.Height - 1);//绘制围边
+            Pen border = new Pen(Color.Black, 0);
+            graph.DrawRectangle(border, 0, 0, bmp.Width - 1, bmp.Height - 1);//绘制围边
 
             int baseColor = 60;
             Pen pen = new Pen(Color.FromArgb(Next(50) + baseColor, Next(50) + baseColor, Next(50) + baseColor), 1);
@@ -79,7 +79,10 @@ namespace UserHandlerWeb
                 charGraph.ResetTransform();
                 graph.DrawImage(_bitmap, pos);
             }
+            charGraph.Dispose();
             brush.Dispose();
+            pen.Dispose();
+            border.Dispose();
             graph.Dispose();
 
             MemoryStream _stream = new MemoryStream();
@@ -88,14 +91,17 @@ namespace UserHandlerWeb
             Response.ContentType = "image/Gif";
             Response.BinaryWrite(_stream.ToArray());
             bmp.Dispose();
+            _bitmap.Dispose();
+            _matrix.Dispose();
         }
         #endregion
 
         #region 其他函数..
         private static int Next(int numSeeds)
         {
-            _rng.GetBytes(_randomBytes);
-            int num = BitConverter.ToInt32(_randomBytes, 0);
+            byte[] randomBytes = new byte[4];
+            _rng.GetBytes(randomBytes);
+            int num = BitConverter.ToInt32(randomBytes, 0);
             num = num % (numSeeds + 1);
             if (num < 0)
                 num = -num;
