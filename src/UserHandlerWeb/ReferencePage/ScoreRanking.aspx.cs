@@ -9,6 +9,7 @@ namespace UserHandlerWeb.ReferencePage
     {
               ObteVel.BLL.Members m_MembersManage;
               ObteVel.BLL.ProxyInfo m_ProxyInfoBLL;
+              private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(ScoreRanking));
 
               public string UserId
               {
@@ -53,7 +54,7 @@ namespace UserHandlerWeb.ReferencePage
 
         protected void BindData()
         {
-            // Any failure, including a bad id or a missing user, is swallowed, so the page renders
+            // Any failure, including a bad id or a missing user, is logged, and the page renders
             // with its fields left empty instead of showing an error.
             try
             {
@@ -115,9 +116,9 @@ namespace UserHandlerWeb.ReferencePage
                     spUnderWrite.InnerText = currentUserInfo["TWords"].ToString();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                log.Error(ex);
             }
         }
     }

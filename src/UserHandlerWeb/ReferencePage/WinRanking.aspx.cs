@@ -121,8 +121,9 @@ namespace UserHandlerWeb.ReferencePage
                 spScore.InnerText = UserHandlerWeb.App_Class.WebAppCommon.FormatMoney(selfUser["WinScore"].ToString());
                 spUnderWrite.InnerText = selfUser["UnderWrite"].ToString();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error(ex);
             }
         }
         #endregion
