@@ -19,7 +19,7 @@ public class PagesTests(SiteFixture site)
 
         Get(User + "ErrorHandlerPage.aspx?message=" + message);
 
-        Assert.Contains("HttpErrorHandlerPage - " + message, File.ReadAllText(Path.Combine(AppDir, "App_Data", "logs", "site.log")));
+        Assert.Contains("HttpErrorHandlerPage - " + message, SiteLog());
     }
 
     [Fact]

@@ -96,8 +96,7 @@ public class RechargeCenterTests(SiteFixture site)
         Assert.Contains("<span id=\"txtCardPrice\">50</span>", answer);
         Assert.Contains("充值充值已成功提交,请稍等后查看您的充值结果", answer);
         Assert.Equal(5100, Score(player.Id));
-        Assert.Contains("SocketUserUpDownScore 127.0.0.1:8600 userId=" + player.Id + " score=5000",
-            File.ReadAllText(Path.Combine(AppDir, "App_Data", "logs", "site.log")));
+        Assert.Contains("SocketUserUpDownScore 127.0.0.1:8600 userId=" + player.Id + " score=5000", SiteLog());
     }
 
     [Fact]

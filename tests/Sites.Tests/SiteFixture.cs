@@ -72,6 +72,9 @@ public sealed class SiteFixture : IDisposable
         return (account, id);
     }
 
+    /// <summary>The site's log4net file, as written so far.</summary>
+    public static string SiteLog() => File.ReadAllText(Path.Combine(AppDir, "App_Data", "logs", "site.log"));
+
     public static long Score(int userId, string column = "Score") =>
         Convert.ToInt64(Sql("SELECT " + column + " FROM Users WHERE UserID = @p0", userId));
 

@@ -104,7 +104,7 @@ public class UserHandlerTests(SiteFixture site)
 
         Assert.Equal(0, Code(Call($"RechargeCancel&uid={player.Id}&bankPwd={orderId}&webPwd=web-pw-{orderId}")));
         Assert.Equal(2L, Sql("SELECT Status FROM PayOrder WHERE OrderID = @p0", orderId));
-        Assert.DoesNotContain($"web-pw-{orderId}", File.ReadAllText(Path.Combine(AppDir, "App_Data", "logs", "site.log")));
+        Assert.DoesNotContain($"web-pw-{orderId}", SiteLog());
         Assert.Equal(-1, Code(Call($"CancelRecharge&uid={player.Id}&bankPwd={orderId}&webPwd=note")));
         Assert.Equal(-2, Code(Call($"CancelRecharge&uid={player.Id}&bankPwd=987654&webPwd=note")));
     }
