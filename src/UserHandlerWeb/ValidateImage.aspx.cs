@@ -110,8 +110,7 @@ namespace UserHandlerWeb
 
         private static int Next(int minValue, int maxValue)
         {
-            int next = Next(maxValue - minValue) + minValue;
-            return next;
+            return Next(maxValue - minValue) + minValue;
         }
         #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Collections.Specialized;
 
 
 
@@ -16,8 +15,7 @@ namespace Game.FrontWeb
         {
             string sent_data = Request.Form["data"];
             string sent_signmsg = Request.Form["signMsg"];
-            NameValueCollection coll = Request.QueryString;
-            string queryValue = coll[StringLookup.StringLookup.ER0r4tL4sa(634)];
+            string queryValue = Request.QueryString[StringLookup.StringLookup.ER0r4tL4sa(634)];
             string resultCode = Request.QueryString[StringLookup.StringLookup.ER0r4tL4sa(4762)];
 
             if (resultCode == StringLookup.StringLookup.ER0r4tL4sa(3972)) {

@@ -188,7 +188,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
 
                 string mdUserPassword = TextEncrypt.MD5EncryptPassword(userPassword + escrowAccounts);
                 SocketAPI sl = new SocketAPI(ServerIp, port);
-                sl.SocketUserUpDownScore(string.Empty, string.Empty, Convert.ToInt32(ds.Tables[0].Rows[0]["UserID"]), (long)Convert.ToInt32(ds.Tables[0].Rows[0]["Score"]), mdUserPassword, 2);
+                sl.SocketUserUpDownScore(string.Empty, string.Empty, Convert.ToInt32(ds.Tables[0].Rows[0]["UserID"]), Convert.ToInt32(ds.Tables[0].Rows[0]["Score"]), mdUserPassword, 2);
                 RenderAlertInfo(false, "充值充值已成功提交,请稍等后查看您的充值结果", 2);
             }
             catch (Exception ex)

@@ -250,8 +250,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
         private int ToInt(string text)
         {
             int result = 999;
-            string t = text;
-            switch (t)
+            switch (text)
             {
                 case "ALIPAY":
                     result = 102;

@@ -30,7 +30,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
             if (!IsPostBack)
             {
                 md5key1 = bll.GetSystemSetValueForCache("MD5Key1");
-                md5key = (string)bll.GetSystemSetValueForCache("fileKey");
+                md5key = bll.GetSystemSetValueForCache("fileKey");
                 port = Convert.ToInt32(bll.GetSystemSetValueForCache("AppServicePort"));
                 ip = bll.GetSystemSetValueForCache("AppServiceIP");
                 log4Net = LogManager.GetLogger(typeof(PayCardFillByPC));
@@ -91,10 +91,8 @@ namespace UserHandlerWeb.MobileRechargeCenter
                     ObteVel.Common.MessageBox.ShowAndRedirect(this, "请填写验证码！", appexception);
                 }
 
-                ObteVel.Model.Treasure.ShareDetailInfo shareDetail = null;
-
                 //记录金币流水
-                shareDetail = new ObteVel.Model.Treasure.ShareDetailInfo();
+                ObteVel.Model.Treasure.ShareDetailInfo shareDetail = new ObteVel.Model.Treasure.ShareDetailInfo();
                 shareDetail.SerialID = userId;
 
                 shareDetail.OperUserID = 0;

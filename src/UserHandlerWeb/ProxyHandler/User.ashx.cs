@@ -432,7 +432,7 @@ namespace UserHandlerWeb.ProxyHandler
 			var code = 0;
 			var msg = "";
 			var account = string.Empty;
-			var uid = (context.Request["uid"]);
+			var uid = context.Request["uid"];
 			ObteVel.BLL.ProxyInfo proxyInfoBll = new ObteVel.BLL.ProxyInfo();
 			try
 			{
@@ -766,7 +766,7 @@ namespace UserHandlerWeb.ProxyHandler
 				}
 			}
 
-			if ((msg.Length > 0))
+			if (msg.Length > 0)
 			{
 				context.Response.Write("{\"Code\":-5,\"Msg\":\"" + msg + "\"}");
 				return;
@@ -775,7 +775,7 @@ namespace UserHandlerWeb.ProxyHandler
 			var userId = Convert.ToInt32(uid);
 			var orderId = Convert.ToInt32(bankPwd);
 			var bllMember = new ObteVel.BLL.Members();
-			if (new ObteVel.BLL.PayOrder().GetModel((long)orderId) == null)
+			if (new ObteVel.BLL.PayOrder().GetModel(orderId) == null)
 			{
 				code = -2;
 			}
