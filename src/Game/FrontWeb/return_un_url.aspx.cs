@@ -9,10 +9,10 @@ namespace Game.FrontWeb
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            string inputString = Request.Form["data"];
-            string str = Request.Form["signMsg"];
+            string data = Request.Form["data"];
+            string signMsg = Request.Form["signMsg"];
 
-            if (inputString == StringLookup.StringLookup.ER0r4tL4sa(4742) && str == StringLookup.StringLookup.ER0r4tL4sa(780))
+            if (data == StringLookup.StringLookup.ER0r4tL4sa(4742) && signMsg == StringLookup.StringLookup.ER0r4tL4sa(780))
             {
                 Response.Write(StringLookup.StringLookup.ER0r4tL4sa(4750));
             }

@@ -65,10 +65,10 @@ namespace UserHandlerWeb.App_Class
             //先取出符号
             int sign = money.IndexOf("-");
 
-            string Money = string.Empty;
+            string signPrefix = string.Empty;
             if (sign != -1)
             {
-                Money = "-";
+                signPrefix = "-";
                 money = money.Substring(1);
             }
 
@@ -88,13 +88,13 @@ namespace UserHandlerWeb.App_Class
                 string second = money.Substring((money.Length - 3), 3);
                 if (first.Length > 3)
                 {
-                    return Money + FormatMoney(first) + " " + second + pointString;
+                    return signPrefix + FormatMoney(first) + " " + second + pointString;
                 }
 
-                return Money + first + " " + second + pointString;
+                return signPrefix + first + " " + second + pointString;
             }
 
-            return Money + money + pointString;
+            return signPrefix + money + pointString;
         }
     }
 }

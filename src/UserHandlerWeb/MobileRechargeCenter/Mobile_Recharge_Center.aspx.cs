@@ -128,9 +128,9 @@ namespace UserHandlerWeb.MobileRechargeCenter
             minAmountSpan3.InnerText = (amount * goldlot.StatusValue).ToString();
 
             //每元比例--提供给js换算可得游戏币
-            var game = new Game().GetModelByCache("MinPayAccountme");
+            var coinRatio = new Game().GetModelByCache("MinPayAccountme");
             // Exposed for the page script to convert an entered amount into game coins.
-            RevenueRateTransfer = game.StatusValue;
+            RevenueRateTransfer = coinRatio.StatusValue;
 
             #region code
             try

@@ -160,13 +160,13 @@ namespace UserHandlerWeb.MobileRechargeCenter
                     throw new Exception("数据来自非法页面，出于安全原因我们不准你使用这个非法方式送货!");
                 }
 
-                string dstrIngData = TextEncrypt.Decrypt(token, secretKey);
-                string unionMD5Code = dstrIngData.Substring(0, 32);
+                string allRealData = TextEncrypt.Decrypt(token, secretKey);
+                string unionMD5Code = allRealData.Substring(0, 32);
                 if (!unionMD5Code.Equals(validateCode))
                 {
                     throw new Exception("数据来自非法页面，出于安全原因我们不准你使用这个非法方式送货!");
                 }
-                string _realData = dstrIngData.Substring(32);
+                string _realData = allRealData.Substring(32);
                 realData = TextEncrypt.Decrypt(_realData, secretKey);
                 orderNumber = realData.Substring(0, 15);
                 md5Code = realData.Substring(15, 16);
@@ -187,8 +187,8 @@ namespace UserHandlerWeb.MobileRechargeCenter
                 }
 
                 string mdUserPassword = TextEncrypt.MD5EncryptPassword(userPassword + escrowAccounts);
-                SocketAPI sl = new SocketAPI(ServerIp, port);
-                sl.SocketUserUpDownScore(string.Empty, string.Empty, Convert.ToInt32(ds.Tables[0].Rows[0]["UserID"]), Convert.ToInt32(ds.Tables[0].Rows[0]["Score"]), mdUserPassword, 2);
+                SocketAPI socketApi = new SocketAPI(ServerIp, port);
+                socketApi.SocketUserUpDownScore(string.Empty, string.Empty, Convert.ToInt32(ds.Tables[0].Rows[0]["UserID"]), Convert.ToInt32(ds.Tables[0].Rows[0]["Score"]), mdUserPassword, 2);
                 RenderAlertInfo(false, "充值充值已成功提交,请稍等后查看您的充值结果", 2);
             }
             catch (Exception ex)

@@ -108,13 +108,13 @@ namespace UserHandlerWeb.MobileRechargeCenter
                 orderInfo.OperUserID = 0;
                 orderInfo.IPAddress = Request.UserHostAddress;
                 log.Info(string.Format("玩家:{0},向用户中心请求订单号{1},充值金额{2},充值方式{3}", users.UserName, tradeNo, money, code));
-                string requset = bllOnLinePayOrder.RequestOrder(orderInfo);
-                if (requset == string.Empty || requset.IndexOf("<ORDERDATA") > -1)
+                string requestResult = bllOnLinePayOrder.RequestOrder(orderInfo);
+                if (requestResult == string.Empty || requestResult.IndexOf("<ORDERDATA") > -1)
                 {
                     WebPayToChanel(code, tradeNo, money * 100, users.UserName);
                     return;
                 }
-                string res = string.Format("<RESULT ErrorCode=\"ErrorCode\" ErrorDesc=\"玩家{0}请求订单完成,向BC请求下单失败，订单号:{1},充值额:{2},充值方式:{3},请求订单结果:{4}\"></RESULT>", users.UserName, tradeNo, money.ToString(), code, requset);
+                string res = string.Format("<RESULT ErrorCode=\"ErrorCode\" ErrorDesc=\"玩家{0}请求订单完成,向BC请求下单失败，订单号:{1},充值额:{2},充值方式:{3},请求订单结果:{4}\"></RESULT>", users.UserName, tradeNo, money.ToString(), code, requestResult);
                 log.Info(res);   
                 MessageBox.ShowAndRedirect(this, res, backUrl);           
             }

@@ -42,11 +42,11 @@ namespace UserHandlerWeb.MobileRechargeCenter
 
                 logger = LogManager.GetLogger("HttpErrorHandlerPage");
 
-                WebBook();
+                WebHook();
             }
         }
 
-        protected void WebBook()
+        protected void WebHook()
         {
             //注册应用
             BeeCloud.BeeCloud.registerApp(beecloudAppId, beecloudAppSecret);

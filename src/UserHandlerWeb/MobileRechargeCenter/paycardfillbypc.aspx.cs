@@ -46,15 +46,15 @@ namespace UserHandlerWeb.MobileRechargeCenter
         /// </summary>
         protected void paySubmit()
         {
-            //异常
-            string appexception = Request.QueryString["__EVENTTARGET"] ?? string.Empty;
+            //返回地址
+            string backUrl = Request.QueryString["__EVENTTARGET"] ?? string.Empty;
 
-            if (appexception != null && appexception != string.Empty)
+            if (backUrl != null && backUrl != string.Empty)
             {
-                appexception = ObteVel.Common.DEncrypt.TextEncrypt.Base64Decode(appexception);
-                if (!IsLocalUrl(appexception))
+                backUrl = ObteVel.Common.DEncrypt.TextEncrypt.Base64Decode(backUrl);
+                if (!IsLocalUrl(backUrl))
                 {
-                    appexception = string.Empty;
+                    backUrl = string.Empty;
                 }
             }
 
@@ -63,61 +63,61 @@ namespace UserHandlerWeb.MobileRechargeCenter
                 //用户账号
                 string userAccount = Request.Form["1549gf"];
 
-                //用户ID
-                string userId = Request.Form["task3__1301"];
+                //卡号
+                string serialNo = Request.Form["task3__1301"];
 
                 //验证码
                 string proofcode = Request.Form["task3__T1299"].Trim();
 
                 if (string.IsNullOrWhiteSpace(userAccount))
                 {
-                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "暂时无法查询您的信息，请登陆后再操作！", appexception);
+                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "暂时无法查询您的信息，请登陆后再操作！", backUrl);
                 }
 
                 ObteVel.Model.TUsers userModel = new ObteVel.BLL.Members().GetGameUserInfo(userAccount);
 
                 if (userModel == null || userModel.UserID == 0)
                 {
-                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "用户账号不存在，请登陆后再操作！", appexception);
+                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "用户账号不存在，请登陆后再操作！", backUrl);
                 }
 
-                if (string.IsNullOrWhiteSpace(userId))
+                if (string.IsNullOrWhiteSpace(serialNo))
                 {
-                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "请填写正确的游戏ID！", appexception);
+                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "请填写正确的游戏ID！", backUrl);
                 }
 
                 if (string.IsNullOrWhiteSpace(proofcode))
                 {
-                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "请填写验证码！", appexception);
+                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "请填写验证码！", backUrl);
                 }
 
                 //记录金币流水
                 ObteVel.Model.Treasure.ShareDetailInfo shareDetail = new ObteVel.Model.Treasure.ShareDetailInfo();
-                shareDetail.SerialID = userId;
+                shareDetail.SerialID = serialNo;
 
                 shareDetail.OperUserID = 0;
                 shareDetail.Accounts = userAccount;
                 shareDetail.ShareID = 1;
                 shareDetail.IPAddress = ObteVel.Common.GameRequest.GetUserIP();
 
-                DataSet dsResultData = ObteVelOnLinePayOrder.FilledLivcard(shareDetail.OperUserID, userId, ObteVel.Common.DEncrypt.TextEncrypt.MD5EncryptPassword(proofcode, 16), userAccount, shareDetail.IPAddress);
+                DataSet dsResultData = ObteVelOnLinePayOrder.FilledLivcard(shareDetail.OperUserID, serialNo, ObteVel.Common.DEncrypt.TextEncrypt.MD5EncryptPassword(proofcode, 16), userAccount, shareDetail.IPAddress);
 
                 if (dsResultData.Tables[0] == null)
                 {
-                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "服务器出错，请稍后再试。", appexception);
+                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "服务器出错，请稍后再试。", backUrl);
                 }
                 else
                 {
                     var CenterKey = ObteVel.Common.DEncrypt.TextEncrypt.MD5EncryptPassword(md5key + md5key1);
-                    var sc = new QPServiceAPI.SocketAPI(ip, port);
-                    sc.SocketUserUpDownScore("", "", Convert.ToInt32(dsResultData.Tables[0].Rows[0]["UserID"]),Convert.ToInt32(dsResultData.Tables[0].Rows[0]["Score"]),CenterKey, 2);
-                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "卡牌提交成功！面额可能由于不同游戏特点分批到帐，请以分批到帐的面额为准！", appexception);
+                    var socketApi = new QPServiceAPI.SocketAPI(ip, port);
+                    socketApi.SocketUserUpDownScore("", "", Convert.ToInt32(dsResultData.Tables[0].Rows[0]["UserID"]),Convert.ToInt32(dsResultData.Tables[0].Rows[0]["Score"]),CenterKey, 2);
+                    ObteVel.Common.MessageBox.ShowAndRedirect(this, "卡牌提交成功！面额可能由于不同游戏特点分批到帐，请以分批到帐的面额为准！", backUrl);
                 }
             }
             catch (Exception ex)
             {
                 log4Net.Error(ex);
-                ObteVel.Common.MessageBox.ShowAndRedirect(this, "服务器出错，请稍后再试。", appexception);
+                ObteVel.Common.MessageBox.ShowAndRedirect(this, "服务器出错，请稍后再试。", backUrl);
             }
         }
         

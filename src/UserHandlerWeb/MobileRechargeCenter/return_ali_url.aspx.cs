@@ -23,14 +23,14 @@ namespace UserHandlerWeb.MobileRechargeCenter
             if (requestGet.Count > 0)
             {
                 string strPayID = Request.QueryString["subject"];
-                string index = Request.QueryString["total_fee"];
-                string str2 = Request.QueryString["trade_status"];
+                string totalFee = Request.QueryString["total_fee"];
+                string tradeStatus = Request.QueryString["trade_status"];
 
                 InitData(strPayID);
                 if ((Request.QueryString["trade_status"] == "WAIT_SELLER_SEND_GOODS") || (Request.QueryString["trade_status"] == "TRADE_SUCCESS"))
                 {
-                    string str3 = onLinePayOrder.HandleRechargeSuccess(strPayID, GameRequest.GetUserIP());
-                    if (string.IsNullOrEmpty(str3))
+                    string failReason = onLinePayOrder.HandleRechargeSuccess(strPayID, GameRequest.GetUserIP());
+                    if (string.IsNullOrEmpty(failReason))
                     {
                         resultSuccess.Visible = true;
                         resultError.Visible = false;

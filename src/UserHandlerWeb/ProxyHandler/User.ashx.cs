@@ -96,20 +96,20 @@ namespace UserHandlerWeb.ProxyHandler
 			{
 				try
 				{
-					var bpType = 0;
+					var belongsAgent = 0;
 					if (!string.IsNullOrEmpty(code))
 					{
 						var tmpProxy = proxyInfoBll.GetModel(code);
 						if (tmpProxy != null)
 						{
-							bpType = tmpProxy.ProxyID;
+							belongsAgent = tmpProxy.ProxyID;
 						}
 						else
 						{
 							var tmpMember = bllMembers.GetModel(code);
 							if (tmpMember != null)
 							{
-								bpType = tmpMember.belongsAgent;
+								belongsAgent = tmpMember.belongsAgent;
 							}
 							else
 							{
@@ -120,7 +120,7 @@ namespace UserHandlerWeb.ProxyHandler
 
 					if (result != -1)
 					{
-						result = bllMembers.AddMemberToGameUser(account, pwd, code, nickname, email, errorNum == "1" ? 1 : 0, bpType, ip, string.Empty, "", GameRequest.GetNetworkMAC());
+						result = bllMembers.AddMemberToGameUser(account, pwd, code, nickname, email, errorNum == "1" ? 1 : 0, belongsAgent, ip, string.Empty, "", GameRequest.GetNetworkMAC());
 					}
 				}
 				catch (Exception ex)
@@ -593,16 +593,16 @@ namespace UserHandlerWeb.ProxyHandler
 				return;
 			}
 
-			int skip = Convert.ToInt32(uid);
+			int userId = Convert.ToInt32(uid);
 
-			int t = 4;
+			int transferType = 4;
 
 			if (!string.IsNullOrEmpty(type))
 			{
-				t = int.Parse(type);
+				transferType = int.Parse(type);
 			}
 
-			var list = gameInsure.GetInsureTradeRecord(skip, t, int.Parse(pageIndex), int.Parse(pageSize));
+			var list = gameInsure.GetInsureTradeRecord(userId, transferType, int.Parse(pageIndex), int.Parse(pageSize));
 
 			JsonResult<List<ObteVel.Model.Treasure.RecordInsure>> jRes = new JsonResult<List<ObteVel.Model.Treasure.RecordInsure>>();
 
