@@ -6,7 +6,7 @@ using static Sites.Tests.SiteFixture;
 
 namespace Sites.Tests;
 
-/// <summary>Jobs 2 and 10 to 17: error page, captcha, reference pages and Game.FrontWeb's return pages.</summary>
+/// <summary>The error page, the captcha, the reference pages and Game.FrontWeb's return pages.</summary>
 [Collection("site")]
 public class PagesTests(SiteFixture site)
 {

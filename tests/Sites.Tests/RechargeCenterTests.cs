@@ -6,7 +6,7 @@ using static Sites.Tests.SiteFixture;
 
 namespace Sites.Tests;
 
-/// <summary>Jobs 3 to 8: the recharge centre, card fills, payment confirmation and its callbacks.</summary>
+/// <summary>The recharge centre, card fills, payment confirmation and its callbacks.</summary>
 [Collection("site")]
 public class RechargeCenterTests(SiteFixture site)
 {

@@ -5,7 +5,7 @@ using static Sites.Tests.SiteFixture;
 
 namespace Sites.Tests;
 
-/// <summary>Job 9: every action of ProxyHandler/User.ashx.</summary>
+/// <summary>Every action of ProxyHandler/User.ashx.</summary>
 [Collection("site")]
 public class UserHandlerTests(SiteFixture site)
 {

@@ -71,10 +71,10 @@ namespace UserHandlerWeb.MobileRechargeCenter
             #region UserHandlerWeb
             if (!UserHandlerWeb.App_Class.WebAppCommon.IsSafeConnected(UserId, ipAddress, Token))
             {
-                string UrlStatus = Server.UrlPathEncode(string.Format("/NoIndex/ReturnLogin.aspx?userId={0}&ipAddress={1}&Token={2}", UserId, ipAddress, Token));
+                string backUrl = Server.UrlPathEncode(string.Format("/NoIndex/ReturnLogin.aspx?userId={0}&ipAddress={1}&Token={2}", UserId, ipAddress, Token));
                 // The second argument ends the response here, so nothing after this branch runs
                 // for an unverified visitor.
-                Response.Redirect("http://mob.example" + UrlStatus, true);
+                Response.Redirect("http://mob.example" + backUrl, true);
             }
             else
             {
