@@ -27,7 +27,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
                 string tradeStatus = Request.QueryString["trade_status"];
 
                 InitData(strPayID);
-                if ((Request.QueryString["trade_status"] == "WAIT_SELLER_SEND_GOODS") || (Request.QueryString["trade_status"] == "TRADE_SUCCESS"))
+                if ((tradeStatus == "WAIT_SELLER_SEND_GOODS") || (tradeStatus == "TRADE_SUCCESS"))
                 {
                     string failReason = onLinePayOrder.HandleRechargeSuccess(strPayID, GameRequest.GetUserIP());
                     if (string.IsNullOrEmpty(failReason))
@@ -43,7 +43,7 @@ namespace UserHandlerWeb.MobileRechargeCenter
 
                     return;
                 }
-                Response.Write("抱歉！系统错误，请联系客服。" + Server.HtmlEncode(Request.QueryString["trade_status"]));
+                Response.Write("抱歉！系统错误，请联系客服。" + Server.HtmlEncode(tradeStatus));
                 resultSuccess.Visible = false;
                 resultError.Visible = true;
                 return;
